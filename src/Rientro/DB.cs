@@ -252,9 +252,11 @@ namespace Rientro
 
                          for (int j = 0; j < props.Length; j++)
 						 {
+						   try {
 						     int ord=reader.GetOrdinal( props[j].Name);							
 						     object val=reader.GetValue(ord);	
                              props[j].SetValue(obj, val,null);
+						   } catch {}
 						 }
 
 					   retList.Add(obj);

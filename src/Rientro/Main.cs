@@ -87,8 +87,8 @@ namespace Rientro
             Button button = FindViewById<Button> (Resource.Id.button1);
 			
 			button.Click += delegate {					
-				    string Url=serverUrl + ((TextView)FindViewById<EditText> (Resource.Id.editText1)).Text + ".jpg";
-				    LoadImage(Url, "");
+				    string code=((TextView)FindViewById<EditText> (Resource.Id.editText1)).Text;
+				    LoadImage(code, (encryptedImages==true)?code:"");
 				
 			};
 			
@@ -254,6 +254,7 @@ namespace Rientro
 		    foreach(string url in this.ServerUrl)
 		    {
 		 	  try {
+				if (!FileExsist(System.IO.Path.Combine(url, name))) continue;
 				byte[] datEncen=webClient.DownloadData(System.IO.Path.Combine(url, name));		
 				
 				if (key.Length>0)

@@ -28,19 +28,19 @@ namespace Rientro
       base.OnCreate (bundle);
       SetContentView (Resource.Layout.Settings);
 
-      Button okButton = FindViewById<Button> (Resource.Id.btnEsci);
+      Button okButton = FindViewById<Button> (Resource.Id.ok);
       okButton.Click += new EventHandler (OkClicked);
 
       ISharedPreferences Config   = GetSharedPreferences(FileName, 0);
-      EditText eServertUrl        = FindViewById<EditText>(Resource.Id.serverURL);
+      EditText eServertUrl        = FindViewById<EditText>(Resource.Id.serverUrl);
       // Semicolon-separated list of image server base URLs; the same text is saved back as typed.
-      eServertUrl.Text            = Config.GetString("ServerUrl", "http://203.0.113.116/SiteA/Images;http://203.0.113.116/SiteB/Images");
+      eServertUrl.Text            = Config.GetString("ServerUrl", Main.defaultUrl);
 
       EditText eServer            = FindViewById<EditText>(Resource.Id.server);
       // Connection fields fall back to Main's static values until the user first saves.
       eServer.Text                = Config.GetString("Server",   Main.Server);
 
-      EditText eDBName            = FindViewById<EditText>(Resource.Id.dbname);
+      EditText eDBName            = FindViewById<EditText>(Resource.Id.dbName);
       eDBName.Text                = Config.GetString("DBName",   Main.DBName);
 
       EditText eUserID            = FindViewById<EditText>(Resource.Id.userId);
@@ -53,7 +53,7 @@ namespace Rientro
       eTimout.Text                = Config.GetString("Timeout", "2000");
 
       portrait         = FindViewById<RadioButton>(Resource.Id.portrait);
-      reversePortrait  = FindViewById<RadioButton>(Resource.Id.reverse_portrait);
+      reversePortrait  = FindViewById<RadioButton>(Resource.Id.reversePortrait);
       landscape        = FindViewById<RadioButton>(Resource.Id.landscape);
 
       portrait.Click        += new EventHandler (PortraitClick);
@@ -101,13 +101,13 @@ namespace Rientro
         editor.Remove("Timeout");
         editor.Remove("Orientation");
 
-        String serverUrl    = FindViewById<EditText>(Resource.Id.serverURL).Text;
+        String serverUrl    = FindViewById<EditText>(Resource.Id.serverUrl).Text;
         editor.PutString("ServerUrl", serverUrl);
 
         String server       = FindViewById<EditText>(Resource.Id.server).Text;
         editor.PutString("Server", server);
 
-        String dbname       = FindViewById<EditText>(Resource.Id.dbname).Text;
+        String dbname       = FindViewById<EditText>(Resource.Id.dbName).Text;
         editor.PutString("DBName",   dbname); 
 
         String userID       = FindViewById<EditText>(Resource.Id.userId).Text;

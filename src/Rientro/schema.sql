@@ -1,0 +1,6 @@
+CREATE TABLE IF NOT EXISTS "Rientri" (
+	"ID" serial PRIMARY KEY,
+	"PARCO" text,
+	"CODICE" text,
+	"DATA" timestamp
+);
