@@ -35,9 +35,7 @@ namespace Android.App
 
 		public static void Menu (int itemId)
 		{
-			var menu = new Menu (Top);
-			Top.OnCreateOptionsMenu (menu);
-			Top.OnOptionsItemSelected (menu.Items.First (i => i.ItemId == itemId));
+			Top.OnOptionsItemSelected (OptionsMenu (Top).Items.First (i => i.ItemId == itemId));
 		}
 
 		public static void Back () { Top.Finish (); }
@@ -50,11 +48,17 @@ namespace Android.App
 			var screen = new StringBuilder ("[" + top.GetType ().Name + "] " + top.RequestedOrientation + "\n");
 			foreach (var view in top.Views.Where (v => v.Id != 0))
 				screen.Append (Res.Name (top, "Id", view.Id) + ":" + view.State + "\n");
-			var menu = new Menu (top);
-			top.OnCreateOptionsMenu (menu);
+			var menu = OptionsMenu (top);
 			if (menu.Items.Count > 0)
 				screen.Append ("menu:" + string.Concat (menu.Items.Select (i => " " + i.ItemId + " " + i.Title + ";")) + "\n");
 			return screen.ToString ();
+		}
+
+		static Menu OptionsMenu (Activity activity)
+		{
+			var menu = new Menu (activity);
+			activity.OnCreateOptionsMenu (menu);
+			return menu;
 		}
 
 		static T View<T> (string id) where T : View

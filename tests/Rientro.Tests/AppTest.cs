@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -18,13 +19,15 @@ namespace Rientro.Tests
 	// Main keeps static state: each test clears the prefs file and the table, then starts the app as the device does.
 	public abstract class AppTest : IDisposable
 	{
+		const string Database = "Host=127.0.0.1;Username=postgres;Password=rientro;Database=rientro";
+
 		protected readonly ImageServer Images = new ImageServer ();
 
 		protected AppTest ()
 		{
 			Directory.CreateDirectory ("shared_prefs");
 			File.Delete (Path.Combine ("shared_prefs", Settings.FileName));
-			using var db = new NpgsqlConnection ("Host=127.0.0.1;Username=postgres;Password=rientro;Database=rientro");
+			using var db = new NpgsqlConnection (Database);
 			db.Open ();
 			new NpgsqlCommand ("TRUNCATE \"Rientri\"", db).ExecuteNonQuery ();
 		}
@@ -57,10 +60,16 @@ namespace Rientro.Tests
 			return bytes;
 		}
 
+		// The name that EncryptedImages looks for: PBKDF2 of the code, in hex; it is also the RC2 key.
+		protected static string Hash (string code)
+		{
+			return Convert.ToHexString (Rfc2898DeriveBytes.Pbkdf2 (code, new byte [8], 1000, HashAlgorithmName.SHA1, 16));
+		}
+
 		// The rows "PARCO CODICE" in ID order, once the pool thread has inserted `count` of them.
 		protected static List<string> Rows (int count)
 		{
-			using var db = new NpgsqlConnection ("Host=127.0.0.1;Username=postgres;Password=rientro;Database=rientro");
+			using var db = new NpgsqlConnection (Database);
 			db.Open ();
 			for (int i = 0; ; i++) {
 				var rows = new List<string> ();
@@ -91,7 +100,7 @@ namespace Rientro.Tests
 			Task.Run (Serve);
 		}
 
-		public static int FreePort ()
+		static int FreePort ()
 		{
 			var probe = new TcpListener (IPAddress.Loopback, 0);
 			probe.Start ();

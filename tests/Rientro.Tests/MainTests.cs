@@ -99,10 +99,9 @@ namespace Rientro.Tests
 		[Fact]
 		public void EncryptedImageIsFoundByHashDecryptedAndRecordedAsHash ()
 		{
-			byte[] key = Rfc2898DeriveBytes.Pbkdf2 ("AB12", new byte [8], 1000, HashAlgorithmName.SHA1, 16);
-			string hash = Convert.ToHexString (key);
+			string hash = Hash ("AB12");
 			using var rc2 = RC2.Create ();
-			rc2.Key = key;
+			rc2.Key = Convert.FromHexString (hash);
 			rc2.IV = new byte [8];
 			Images.Files ["/Italia/Images/" + hash.Substring (0, 2) + "/" + hash + ".jpg"] = rc2.CreateEncryptor ().TransformFinalBlock (Jpeg (30), 0, 30);
 			Start (Images.Url + "Italia/Images", e => e.PutBoolean ("SplitDirs", true).PutBoolean ("EncryptedImages", true));
@@ -175,7 +174,7 @@ namespace Rientro.Tests
 
 			Assert.StartsWith ("[Main] Landscape\n", Device.Screen ());
 			Device.Type ("AB12");
-			string hash = Convert.ToHexString (Rfc2898DeriveBytes.Pbkdf2 ("AB12", new byte [8], 1000, HashAlgorithmName.SHA1, 16));
+			string hash = Hash ("AB12");
 			Assert.Contains ("HEAD /Images/" + hash.Substring (0, 2) + "/" + hash + ".jpg", Images.Requests);
 
 			Device.Menu (3);
