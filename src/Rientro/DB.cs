@@ -60,11 +60,12 @@ namespace Rientro
 				      if (i < props.Length - 1) {sql += ",";}						
 				   }	
 				}
-				sql += " ) VALUES (";        
+				sql = sql.TrimEnd(',') + " ) VALUES (";        
 				for (int i = 0; i < props.Length - 1; i++) 
 				{			   				
 				    if (i != idxId) {							
 					   object val=props[i].GetValue(objGen,null);
+					   if (val==null) { sql+="NULL,"; continue; }
 					   string[] fullTypeI=val.GetType().ToString().Split('.');
 					   nameF=fullTypeI[1];
 					   if (nameF.Equals("String")) {                   
@@ -74,14 +75,17 @@ namespace Rientro
 						else if (nameF.Equals("DateTime"))
 						{						
 						   DateTime dtVal=Convert.ToDateTime(val.ToString());
-						   sql+="'"+dtVal.ToString("d", CultureInfo.InvariantCulture)+" "+dtVal.ToLongTimeString()+"',";
+						   sql+="'"+dtVal.ToString("d", CultureInfo.InvariantCulture)+" "+dtVal.ToString("T", CultureInfo.InvariantCulture)+"',";
 						}
 						else {
-							sql=sql+val.ToString()+",";
+							sql=sql+Convert.ToString(val, CultureInfo.InvariantCulture)+",";
 						}
 					}     					
 				}
 			    object val1=props[props.Length - 1].GetValue(objGen,null);
+				if (idxId == props.Length - 1) sql=sql.TrimEnd(',');
+				else if (val1 == null) sql+="NULL";
+				else {
 				string[] fullType1=val1.GetType().ToString().Split('.');
 				nameF=fullType1[1];
 				if (nameF.Equals("String")) {
@@ -91,25 +95,26 @@ namespace Rientro
 				else if (nameF.Equals("DateTime"))
 				{
 				   DateTime dtVal=Convert.ToDateTime(val1.ToString());
-				   sql+="'"+dtVal.ToString("d", CultureInfo.InvariantCulture)+" "+dtVal.ToLongTimeString()+"'";
+				   sql+="'"+dtVal.ToString("d", CultureInfo.InvariantCulture)+" "+dtVal.ToString("T", CultureInfo.InvariantCulture)+"'";
 				}
 				else
-				   sql+=val1.ToString();
+				   sql+=Convert.ToString(val1, CultureInfo.InvariantCulture);
+				}
 			    string sql1="";
 				if (idxId>=0)
-				   sql1= sql= sql+ ") RETURNING \"" + props[idxId].Name + "\";";
+				   sql1= sql+ ") RETURNING \"" + props[idxId].Name + "\";";
 				else
-				   sql1= sql= sql+ ");";
+				   sql1= sql+ ");";
 					
 	        
 		        NpgsqlCommand dbcmd = new NpgsqlCommand(sql1, dbcon);
 				for (int k=0; k < textValues.Count; k++)
 					dbcmd.Parameters.AddWithValue(":p"+k, textValues[k]);
 								
-	            long id = (int) dbcmd.ExecuteScalar();
+	            object id = dbcmd.ExecuteScalar();
 				if (idxId>=0)
 				{
-					props[idxId].SetValue(objGen,id);
+					props[idxId].SetValue(objGen,Convert.ChangeType(id, props[idxId].PropertyType));
 	            }
 							
 				return(true);
@@ -117,14 +122,14 @@ namespace Rientro
 		
 			catch (NpgsqlException ex)             
 			{				
-				if (ex.ErrorCode == 42601) 
+				if (ex.SqlState == "42601") 
 				{
 				   try
 				   {
 					 NpgsqlCommand dbcmd = new NpgsqlCommand(sql + ");", dbcon);
 					 for (int k=0; k < textValues.Count; k++)
 						dbcmd.Parameters.AddWithValue(":p"+k, textValues[k]);
-					 int id = (int) dbcmd.ExecuteScalar();
+					 dbcmd.ExecuteNonQuery();
 					 return true;
 				   }
 				   catch(Exception e)            

@@ -68,6 +68,7 @@ namespace Rientro
 			try {
 				timeout=Int32.Parse(prefs.GetString ("Timeout", "2000"));
 			} catch {}
+			webClient.Timeout=timeout;
 			
 			splitDirs=prefs.GetBoolean("SplitDirs", false);
 			encryptedImages=prefs.GetBoolean("EncryptedImages", false);
@@ -210,7 +211,18 @@ namespace Rientro
 			return base.OnOptionsItemSelected (item);
 		}
 		
-		WebClient webClient=new WebClient();
+		// WebClient has no timeout of its own: each request it makes gets the Timeout setting.
+		class TimedWebClient : WebClient
+		{
+			public int Timeout;
+			protected override WebRequest GetWebRequest(Uri address)
+			{
+				WebRequest request=base.GetWebRequest(address);
+				request.Timeout=Timeout;
+				return request;
+			}
+		}
+		TimedWebClient webClient=new TimedWebClient();
 		private ImageView imageView1, imageView2;
 				
 		Bitmap previousImage=null, lastImage=null;		

@@ -147,25 +147,25 @@ namespace Rientro
         }
         set {
           currentOrientation = value;
-          // Only these three values move the pressed state; any other stored number leaves every
+          // Only these three values move the checked state; any other stored number leaves every
           // button as it was.
           switch (currentOrientation) {
           case ScreenOrientation.Portrait:
-            portrait.Pressed = true;
-            reversePortrait.Pressed = false;
-            landscape.Pressed = false;
+            portrait.Checked = true;
+            reversePortrait.Checked = false;
+            landscape.Checked = false;
             break;
 
           case ScreenOrientation.ReversePortrait:
-            portrait.Pressed = false;
-            reversePortrait.Pressed = true;
-            landscape.Pressed = false;
+            portrait.Checked = false;
+            reversePortrait.Checked = true;
+            landscape.Checked = false;
             break;
 
           case ScreenOrientation.Landscape:
-            portrait.Pressed = false;
-            reversePortrait.Pressed = false;
-            landscape.Pressed = true;
+            portrait.Checked = false;
+            reversePortrait.Checked = false;
+            landscape.Checked = true;
             break;
           }
         }

@@ -25,7 +25,7 @@ namespace Shared
 					requestData = sw.ToString();
 				}
 
-				rawData = Encoding.ASCII.GetBytes(requestData);
+				rawData = Encoding.UTF8.GetBytes(requestData);
 			}
 			catch (Exception)
 			{
@@ -44,7 +44,7 @@ namespace Shared
 			try
 			{
 				XmlSerializer ser = new XmlSerializer(typeof(T));
-				using (StringReader stringReader = new StringReader(Encoding.ASCII.GetString(data)))
+				using (StringReader stringReader = new StringReader(Encoding.UTF8.GetString(data)))
 				{
 					returnData = ser.Deserialize(stringReader);
 					stringReader.Close();

@@ -85,7 +85,7 @@ namespace Rientro.Tests
 		public void Dispose () { Images.Dispose (); }
 	}
 
-	// A static image server on 127.0.0.1 (GET and HEAD) that records what it is asked.
+	// A static image server on 127.0.0.1 (GET and HEAD) that records what it is asked; under /Stalled/ it answers HEAD only.
 	public sealed class ImageServer : IDisposable
 	{
 		readonly HttpListener listener = new HttpListener ();
@@ -115,6 +115,8 @@ namespace Rientro.Tests
 				HttpListenerContext c;
 				try { c = await listener.GetContextAsync (); } catch { return; }
 				lock (Requests) Requests.Add (c.Request.HttpMethod + " " + c.Request.Url.AbsolutePath);
+				if (c.Request.HttpMethod == "GET" && c.Request.Url.AbsolutePath.StartsWith ("/Stalled/"))
+					continue; // answers HEAD, never GET
 				if (Files.TryGetValue (c.Request.Url.AbsolutePath, out byte[] file)) {
 					c.Response.ContentLength64 = file.Length;
 					if (c.Request.HttpMethod == "GET")

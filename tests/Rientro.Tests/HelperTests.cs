@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.Linq;
 using Shared;
 using Xunit;
@@ -25,6 +27,15 @@ namespace Rientro.Tests
 
 			var named = DB.QueryOnTable<Rientri> ("Rientri", "WHERE \"CODICE\" = :code AND \"PARCO\" = :parco", "CD34", "Italia");
 			Assert.Equal (new[] { second.ID }, named.Select (r => r.ID));
+
+			// No identity, a value left null, a decimal under a culture that writes "7,0" and "21.05.00".
+			CultureInfo.CurrentCulture = new CultureInfo ("da-DK");
+			try {
+				Assert.True (DB.InsertOnTable (new Resi.Rientri { ID = 7.0m, CODICE = "EF56", DATA = DateTime.Now }));
+			} finally {
+				CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+			}
+			Assert.Single (DB.QueryOnTable<Rientri> ("Rientri", "WHERE \"ID\" = 7 AND \"PARCO\" IS NULL AND \"CODICE\" = 'EF56'"));
 		}
 
 		[Fact]
@@ -36,5 +47,17 @@ namespace Rientro.Tests
 			Assert.Equal (12, "12".Parse ());
 			Assert.Equal (0, "x".Parse ());
 		}
+	}
+}
+
+namespace Resi
+{
+	// Rientri as another caller may declare it: no identity column.
+	public class Rientri
+	{
+		public decimal ID { get; set; }
+		public string PARCO { get; set; }
+		public string CODICE { get; set; }
+		public DateTime DATA { get; set; }
 	}
 }

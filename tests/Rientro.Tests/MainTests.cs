@@ -131,8 +131,8 @@ namespace Rientro.Tests
 			var silent = new TcpListener (IPAddress.Loopback, 0);
 			silent.Start ();
 			try {
-				Images.Files ["/Italia/Images/AB12.jpg"] = Jpeg (10);
-				Start ("http://127.0.0.1:" + ((IPEndPoint) silent.LocalEndpoint).Port + "/Oltremare/Images;" + Images.Url + "Italia/Images",
+				Images.Files ["/Italia/Images/AB12.jpg"] = Images.Files ["/Stalled/Images/AB12.jpg"] = Jpeg (10);
+				Start ("http://127.0.0.1:" + ((IPEndPoint) silent.LocalEndpoint).Port + "/Oltremare/Images;" + Images.Url + "Stalled/Images;" + Images.Url + "Italia/Images",
 					e => e.PutString ("Timeout", "300"));
 
 				var clock = Stopwatch.StartNew ();
@@ -157,6 +157,7 @@ namespace Rientro.Tests
 			Assert.Equal ("serverUrl: \"" + Main.defaultUrl + "\"", View ("serverUrl"));
 			Assert.Equal ("password: \"rientro\"", View ("password"));
 			Assert.Equal ("timeout: \"2000\"", View ("timeout"));
+			Assert.Equal ("portrait: \"Portrait\" checked", View ("portrait"));
 			Device.SetText ("server", "127.0.0.1");
 			Device.SetText ("serverUrl", Images.Url + "Images");
 			Device.SetText ("timeout", "1500");
