@@ -35,7 +35,7 @@ namespace Rientro.Tests
 			} finally {
 				CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			}
-			Assert.Single (DB.QueryOnTable<Rientri> ("Rientri", "WHERE \"ID\" = 7 AND \"PARCO\" IS NULL AND \"CODICE\" = 'EF56'"));
+			Assert.Single (DB.QueryOnTable<Rientri> ("Rientri", "WHERE \"ID\" = :id AND \"PARCO\" IS NULL AND \"CODICE\" = :code", 7, "EF56"));
 		}
 
 		[Fact]
