@@ -29,11 +29,12 @@ namespace Rientro.Tests
 			Assert.Equal (new[] { second.ID }, named.Select (r => r.ID));
 
 			// No identity, a value left null, a decimal under a culture that writes "7,0" and "21.05.00".
+			CultureInfo culture = CultureInfo.CurrentCulture;
 			CultureInfo.CurrentCulture = new CultureInfo ("da-DK");
 			try {
 				Assert.True (DB.InsertOnTable (new Resi.Rientri { ID = 7.0m, CODICE = "EF56", DATA = DateTime.Now }));
 			} finally {
-				CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+				CultureInfo.CurrentCulture = culture;
 			}
 			Assert.Single (DB.QueryOnTable<Rientri> ("Rientri", "WHERE \"ID\" = :id AND \"PARCO\" IS NULL AND \"CODICE\" = :code", 7, "EF56"));
 		}
