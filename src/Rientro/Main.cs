@@ -231,7 +231,7 @@ namespace Rientro
 		bool splitDirs=false;
 		bool encryptedImages=false;
 		
-		bool FileExsist(string url)
+		bool FileExists(string url)
         {
             HttpWebResponse response = null;
 
@@ -266,7 +266,7 @@ namespace Rientro
 		    foreach(string url in this.ServerUrl)
 		    {
 		 	  try {
-				if (!FileExsist(System.IO.Path.Combine(url, name))) continue;
+				if (!FileExists(System.IO.Path.Combine(url, name))) continue;
 				byte[] datEncen=webClient.DownloadData(System.IO.Path.Combine(url, name));		
 				
 				if (key.Length>0)

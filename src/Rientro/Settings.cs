@@ -32,9 +32,9 @@ namespace Rientro
       okButton.Click += new EventHandler (OkClicked);
 
       ISharedPreferences Config   = GetSharedPreferences(FileName, 0);
-      EditText eServertUrl        = FindViewById<EditText>(Resource.Id.serverUrl);
+      EditText eServerUrl         = FindViewById<EditText>(Resource.Id.serverUrl);
       // Semicolon-separated list of image server base URLs; the same text is saved back as typed.
-      eServertUrl.Text            = Config.GetString("ServerUrl", Main.defaultUrl);
+      eServerUrl.Text             = Config.GetString("ServerUrl", Main.defaultUrl);
 
       EditText eServer            = FindViewById<EditText>(Resource.Id.server);
       // Connection fields fall back to Main's static values until the user first saves.
@@ -49,8 +49,8 @@ namespace Rientro
       EditText ePassword          = FindViewById<EditText>(Resource.Id.password);
       ePassword.Text              = Config.GetString("Password", Main.Password);
 
-      EditText eTimout            = FindViewById<EditText>(Resource.Id.timeout);
-      eTimout.Text                = Config.GetString("Timeout", "2000");
+      EditText eTimeout           = FindViewById<EditText>(Resource.Id.timeout);
+      eTimeout.Text               = Config.GetString("Timeout", "2000");
 
       portrait         = FindViewById<RadioButton>(Resource.Id.portrait);
       reversePortrait  = FindViewById<RadioButton>(Resource.Id.reversePortrait);
