@@ -47,7 +47,7 @@ namespace Rientro
 				string tableName=fullType[1];
  
 				int idxId=-1;
-				String nameF;		
+				String typeName;		
 				sql = "INSERT INTO \"" + tableName + "\" (";			
 			
 				for (int i=0; i < props.Length; i++)
@@ -67,12 +67,12 @@ namespace Rientro
 					   object val=props[i].GetValue(objGen,null);
 					   if (val==null) { sql+="NULL,"; continue; }
 					   string[] fullTypeI=val.GetType().ToString().Split('.');
-					   nameF=fullTypeI[1];
-					   if (nameF.Equals("String")) {                   
+					   typeName=fullTypeI[1];
+					   if (typeName.Equals("String")) {                   
 						   sql=sql+":p"+textValues.Count+",";
 						   textValues.Add(val);
 						} 
-						else if (nameF.Equals("DateTime"))
+						else if (typeName.Equals("DateTime"))
 						{						
 						   DateTime dtVal=Convert.ToDateTime(val.ToString());
 						   sql+="'"+dtVal.ToString("d", CultureInfo.InvariantCulture)+" "+dtVal.ToString("T", CultureInfo.InvariantCulture)+"',";
@@ -87,12 +87,12 @@ namespace Rientro
 				else if (val1 == null) sql+="NULL";
 				else {
 				string[] fullType1=val1.GetType().ToString().Split('.');
-				nameF=fullType1[1];
-				if (nameF.Equals("String")) {
+				typeName=fullType1[1];
+				if (typeName.Equals("String")) {
 				   sql=sql+":p"+textValues.Count;
 				   textValues.Add(val1);
 				}
-				else if (nameF.Equals("DateTime"))
+				else if (typeName.Equals("DateTime"))
 				{
 				   DateTime dtVal=Convert.ToDateTime(val1.ToString());
 				   sql+="'"+dtVal.ToString("d", CultureInfo.InvariantCulture)+" "+dtVal.ToString("T", CultureInfo.InvariantCulture)+"'";
@@ -172,15 +172,15 @@ namespace Rientro
 					  try
 					  {
 					      T obj = (T)Activator.CreateInstance(typeof(T));	
-						  PropertyInfo[] propsO=type.GetProperties();
-						  for(int j=0;j<propsO.Length; j++)
+						  PropertyInfo[] props=type.GetProperties();
+						  for(int j=0;j<props.Length; j++)
 						  {
 							 try 
 							 {
-							    int ord=reader.GetOrdinal( propsO[j].Name);							
+							    int ord=reader.GetOrdinal( props[j].Name);							
 							    object val=reader.GetValue(ord);
 							
-                                propsO[j].SetValue(obj, val,null);
+                                props[j].SetValue(obj, val,null);
 							 }
 							 catch {}
 						  }
@@ -311,15 +311,15 @@ namespace Rientro
 					  try
 					  {
 					      T obj = (T)Activator.CreateInstance(typeof(T));	
-						  PropertyInfo[] propsO=type.GetProperties();
-						  for(int j=0;j<propsO.Length; j++)
+						  PropertyInfo[] props=type.GetProperties();
+						  for(int j=0;j<props.Length; j++)
 						  {
 							 try 
 							 {
-							    int ord=reader.GetOrdinal( propsO[j].Name);							
+							    int ord=reader.GetOrdinal( props[j].Name);							
 							    object val=reader.GetValue(ord);
 							
-                                propsO[j].SetValue(obj, val,null);
+                                props[j].SetValue(obj, val,null);
 							 }
 							 catch {}
 						  }

@@ -149,11 +149,11 @@ namespace Rientro
 		  {			
 			Rfc2898DeriveBytes Key = new Rfc2898DeriveBytes(code, new byte[8]);
 			string result = BitConverter.ToString(Key.GetBytes(16));			
-			string nameCodeEncryp=result.Replace("-", "");
+			string encryptedCode=result.Replace("-", "");
 			if (splitDirs)
-			    sret=System.IO.Path.Combine(MySubstring(nameCodeEncryp, 0, 2), nameCodeEncryp + ".jpg");
+			    sret=System.IO.Path.Combine(MySubstring(encryptedCode, 0, 2), encryptedCode + ".jpg");
 			else
-				sret=nameCodeEncryp + ".jpg";			
+				sret=encryptedCode + ".jpg";			
 		  } 
 		  else 
 		  {
@@ -267,25 +267,25 @@ namespace Rientro
 		    {
 		 	  try {
 				if (!FileExists(System.IO.Path.Combine(url, name))) continue;
-				byte[] datEncen=webClient.DownloadData(System.IO.Path.Combine(url, name));		
+				byte[] imageData=webClient.DownloadData(System.IO.Path.Combine(url, name));		
 				
 				if (key.Length>0)
 				{
 					Rfc2898DeriveBytes Key = new Rfc2898DeriveBytes(key, new byte[8]);
 					byte[] InitVectorBytes=new byte[8];
 
-					RC2CryptoServiceProvider encryptor = new RC2CryptoServiceProvider();
-					encryptor.Key = Key.GetBytes(16);
-					encryptor.IV = InitVectorBytes;
+					RC2CryptoServiceProvider rc2 = new RC2CryptoServiceProvider();
+					rc2.Key = Key.GetBytes(16);
+					rc2.IV = InitVectorBytes;
 
 					MemoryStream memDes=new MemoryStream();
-					CryptoStream csD=new CryptoStream(memDes, encryptor.CreateDecryptor(), CryptoStreamMode.Write);
-					csD.Write(datEncen, 0, datEncen.Length);
+					CryptoStream csD=new CryptoStream(memDes, rc2.CreateDecryptor(), CryptoStreamMode.Write);
+					csD.Write(imageData, 0, imageData.Length);
 					csD.Close();
-					datEncen=memDes.ToArray();
+					imageData=memDes.ToArray();
 				}
 				goodPlayer.Start();
-				UpdateImages(BitmapFactory.DecodeStream(new MemoryStream(datEncen)));
+				UpdateImages(BitmapFactory.DecodeStream(new MemoryStream(imageData)));
 				
 				Rientri rientro=new Rientri();
 				string[] nameDir=url.Split(System.IO.Path.DirectorySeparatorChar);
