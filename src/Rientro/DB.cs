@@ -212,8 +212,6 @@ namespace Rientro
 	            Type type=typeof(T);
                 PropertyInfo[] props=type.GetProperties();
 			
-				String[] fullType=type.ToString().Split('.');
-
 				String sql="SELECT ";
 
 				for (int j = 0; j < paramList.Length-1; j++)

@@ -88,7 +88,7 @@ namespace Rientro
             Button button = FindViewById<Button> (Resource.Id.button1);
 			
 			button.Click += delegate {					
-				    string code=((TextView)FindViewById<EditText> (Resource.Id.editText1)).Text;
+				    string code=FindViewById<EditText> (Resource.Id.editText1).Text;
 				    LoadImage(code, (encryptedImages==true)?code:"");
 				
 			};
@@ -123,8 +123,8 @@ namespace Rientro
 				previousBarcode=lastBarcode;
 				lastBarcode=newBarcode;
 				RunOnUiThread(()=> {
-				   ((TextView)FindViewById<TextView> (Resource.Id.barcodeText2)).Text=((TextView)FindViewById<TextView> (Resource.Id.barcodeText1)).Text;	
-				   ((TextView)FindViewById<TextView> (Resource.Id.barcodeText1)).Text=newBarcode;	    
+				   FindViewById<TextView> (Resource.Id.barcodeText2).Text=FindViewById<TextView> (Resource.Id.barcodeText1).Text;	
+				   FindViewById<TextView> (Resource.Id.barcodeText1).Text=newBarcode;	    
  				   });		
 				   
 			      LoadImage(newBarcode, (encryptedImages==true)?newBarcode:"");
@@ -227,7 +227,6 @@ namespace Rientro
 				
 		Bitmap previousImage=null, lastImage=null;		
 		MediaPlayer goodPlayer, errorPlayer;
-		bool onSettings=false;
 		bool splitDirs=false;
 		bool encryptedImages=false;
 		
