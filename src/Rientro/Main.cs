@@ -39,7 +39,7 @@ namespace Rientro
 		public static string UserID { get; set; }
 		public static string Password { get; set; }
 		
-		string serverUrl="http://192.168.8.116/Oltremare/Images;http://192.168.8.116/Italia/Images";
+		string serverUrl=defaultUrl;
         int     timeout=2000;
 
 		protected override void OnCreate (Bundle bundle)
@@ -61,7 +61,7 @@ namespace Rientro
 			imageView2.SetImageResource (Resource.Drawable.running);
 			
 
-			ISharedPreferences prefs=GetSharedPreferences("Rientro.xml", FileCreationMode.Private);					
+			ISharedPreferences prefs=GetSharedPreferences(Settings.FileName, FileCreationMode.Private);					
 			RequestedOrientation=(Android.Content.PM.ScreenOrientation)prefs.GetInt ("Orientation", (int) Android.Content.PM.ScreenOrientation.Portrait);
 			serverUrl=prefs.GetString ("ServerUrl", defaultUrl);
 			

@@ -31,7 +31,7 @@ namespace Rientro
       Button okButton = FindViewById<Button> (Resource.Id.ok);
       okButton.Click += new EventHandler (OkClicked);
 
-      ISharedPreferences Config   = GetSharedPreferences(FileName, 0);
+      ISharedPreferences Config   = GetSharedPreferences(FileName, FileCreationMode.Private);
       EditText eServerUrl         = FindViewById<EditText>(Resource.Id.serverUrl);
       // Semicolon-separated list of image server base URLs; the same text is saved back as typed.
       eServerUrl.Text             = Config.GetString("ServerUrl", Main.defaultUrl);
@@ -60,10 +60,10 @@ namespace Rientro
       reversePortrait.Click += new EventHandler (ReversePortraitClick);
       landscape.Click       += new EventHandler (LandscapeClick);
 
-      // The stored int is cast straight to ScreenOrientation; 1 is the Android value for Portrait.
+      // The stored int is cast straight to ScreenOrientation.
       // Setting the property also updates the radio buttons, so it must run after they are found
       // above.
-      CurrentOrientation    = (ScreenOrientation)Config.GetInt("Orientation", 1);
+      CurrentOrientation    = (ScreenOrientation)Config.GetInt("Orientation", (int) ScreenOrientation.Portrait);
       switch (CurrentOrientation) {
       case ScreenOrientation.Portrait: 
         RequestedOrientation = ScreenOrientation.Portrait;  
@@ -89,7 +89,7 @@ namespace Rientro
       }
 
       void OkClicked (object sender, EventArgs e) {
-        ISharedPreferences Config         = GetSharedPreferences(FileName, 0);
+        ISharedPreferences Config         = GetSharedPreferences(FileName, FileCreationMode.Private);
         ISharedPreferencesEditor editor   = Config.Edit();
         // SplitDirs and EncryptedImages are not removed here; the Put calls below replace them, as
         // they do every removed key.
