@@ -54,7 +54,6 @@ namespace Android.Views
 	{
 		public Context Context { get; internal set; }
 		public int Id { get; set; }
-		public bool Pressed { get; set; }
 
 		public event EventHandler Click;
 
@@ -64,7 +63,7 @@ namespace Android.Views
 			return Click != null;
 		}
 
-		internal virtual string State => Pressed ? " pressed" : "";
+		internal virtual string State => "";
 	}
 }
 
